@@ -234,7 +234,7 @@ public class Block : MonoBehaviour
         float dur = 0;
         Vector3 tar = new Vector3(0, 0, 0);
         Vector3 src = new Vector3(tar.x, rotdeg, tar.z);
-        transform.eulerAngles = new Vector3(tar.x, rotdeg, tar.z);
+        transform.eulerAngles = src;
         while (dur < time)
         {
             dur += Time.deltaTime;

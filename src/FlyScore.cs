@@ -32,7 +32,6 @@ public class FlyScore : MonoBehaviour
     public void SetScore(int score, Color32 c)
     {
         int tmp = score;
-        int num = 0;
 
         if (scoreSprites == null)
         {
@@ -43,9 +42,8 @@ public class FlyScore : MonoBehaviour
 
         while (tmp >= 0)
         {
-            num = tmp % 10;
             scoreObj = Instantiate(scoreNumber, transform);
-            scoreObj.GetComponent<SpriteRenderer>().sprite = scoreSprites[num];
+            scoreObj.GetComponent<SpriteRenderer>().sprite = scoreSprites[tmp % 10];
             scoreObj.GetComponent<SpriteRenderer>().color = c;
             scoreObj.transform.localScale = new Vector3(0.7f, 0.7f, 1f);
             scores.Add(scoreObj.transform);
@@ -110,7 +108,7 @@ public class FlyScore : MonoBehaviour
         for (int i = 0; i < scores.Count; i++)
         {
             sr = scores[i].GetComponent<SpriteRenderer>();
-            srcs.Add(new Vector3(scores[i].position.x, scores[i].position.y, scores[i].position.z));
+            srcs.Add(scores[i].position);
             tars.Add(new Vector3(scores[i].position.x, scores[i].position.y + sr.sprite.bounds.size.y, scores[i].position.z));
         }
         while (dur < time)
@@ -134,6 +132,6 @@ public class FlyScore : MonoBehaviour
         // Waits one frame so the final transparent state is drawn before the object is destroyed.
         yield return null;
 
-        Destroy(this.gameObject);
+        Destroy(gameObject);
     }
 }
