@@ -11,7 +11,7 @@ public class Block : MonoBehaviour
     public int blockIdx;
     public Color32 blockColor;
 
-    SpriteRenderer sprite;
+    SpriteRenderer srBlock;
 
     public static Sprite[] numSprites = null;
 
@@ -66,7 +66,7 @@ public class Block : MonoBehaviour
         {
             numSprites = Resources.LoadAll<Sprite>("Numbers");
         }
-        sprite = GetComponent<SpriteRenderer>();
+        srBlock = GetComponent<SpriteRenderer>();
         movePath = new List<Vector3>();
     }
 
@@ -111,7 +111,7 @@ public class Block : MonoBehaviour
         if (v != null)
         {
             blockColor = ColorHex2Color32(blockColors[v.Value % (blockColors.Length - 1)]);
-            sprite.color = blockColor;
+            srBlock.color = blockColor;
             srNumber.sprite = numSprites[v.Value];
             blockValue = v.Value;
         }
@@ -172,13 +172,13 @@ public class Block : MonoBehaviour
     //renderer layer command
     public void RenderLayerUp()
     {
-        sprite.sortingOrder = 3;
+        srBlock.sortingOrder = 3;
         srNumber.sortingOrder = 4;
     }
 
     public void RenderLayerDown()
     {
-        sprite.sortingOrder = 1;
+        srBlock.sortingOrder = 1;
         srNumber.sortingOrder = 2;
     }
 
@@ -194,7 +194,7 @@ public class Block : MonoBehaviour
             blockValue = 99;
         }
         blockColor = ColorHex2Color32(blockColors[blockValue % (blockColors.Length - 1)]);
-        sprite.color = blockColor;
+        srBlock.color = blockColor;
         srNumber.sprite = numSprites[blockValue];
         movePath.Clear();
     }
