@@ -26,12 +26,12 @@ public class GameTests
     // Saves a board as the game does and continues it; no two neighbours of the checkerboard match.
     static int[] Restore(params (int idx, int val)[] cells)
     {
-        int[] board = Enumerable.Range(0, 25).Select(i => (i / 5 + i % 5) % 2 + 1).ToArray();
+        int[] board = Enumerable.Range(0, Table.blocks.Length).Select(i => (i / HitUp.Size + i % HitUp.Size) % 2 + 1).ToArray();
         foreach (var cell in cells)
         {
             board[cell.idx] = cell.val;
         }
-        for (int i = 0; i < 25; i++)
+        for (int i = 0; i < board.Length; i++)
         {
             PlayerPrefs.SetInt("block" + i, board[i]);
         }
@@ -101,7 +101,7 @@ public class GameTests
     public void GameOverShowsTheDialogAndKeepsTheBestScore()
     {
         PlayerPrefs.SetInt("bestScore", 0);
-        Restore(Enumerable.Range(0, 25).Select(i => (i, i >= 23 ? 50 : i + 10)).ToArray());
+        Restore(Enumerable.Range(0, Table.blocks.Length).Select(i => (i, i >= 23 ? 50 : i + 10)).ToArray());
         Run("tap 4 4");
         GameOverDlg dlg = game.GameOverUI.GetComponent<GameOverDlg>();
         Assert.True(dlg.gameObject.activeSelf);
