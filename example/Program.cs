@@ -65,7 +65,7 @@ public static class Program
         }
         else if (words.Length == 3 && words[0] == "tap" && int.TryParse(words[1], out int col) && int.TryParse(words[2], out int row))
         {
-            Engine.Click(OnShow().transform.position + new Vector3(col, row, 0));
+            Engine.Click(ShownTable().transform.position + new Vector3(col, row, 0));
         }
         else
         {
@@ -86,7 +86,7 @@ public static class Program
 
     static void Show()
     {
-        HitUp table = OnShow();
+        HitUp table = ShownTable();
         Console.WriteLine(table.gameObject.name + ", score " + table.scoreText.text);
         for (int row = HitUp.Size - 1; row >= 0; row--)
         {
@@ -100,7 +100,7 @@ public static class Program
         Console.WriteLine("sound button: " + game.sndBtnPauseImg.sprite.name + ", version " + game.versionText.text);
     }
 
-    static HitUp OnShow() => (game.GameTable.activeSelf ? game.GameTable : game.gameTableDemo).GetComponent<HitUp>();
+    static HitUp ShownTable() => (game.GameTable.activeSelf ? game.GameTable : game.gameTableDemo).GetComponent<HitUp>();
 
     static T Add<T>(string name, GameObject parent) where T : Component, new()
     {
